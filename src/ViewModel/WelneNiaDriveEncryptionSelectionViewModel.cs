@@ -1,4 +1,3 @@
-using System;
 using DigitalPersona.Application.SDK.Plugin.SecuritySetup;
 using DigitalPersona.Application.SDK.Site;
 using DigitalPersona.Application.SDK.Site.SecuritySetup;
