@@ -143,6 +143,7 @@ namespace NorteNix
             // OpenSubKey returns null when the key is missing, and DoReadRegistryValue passes that
             // through as a null value.
             Microsoft.Win32.RegistryKey localKey = localMachine.OpenSubKey(key);
+            localMachine.Dispose();
             object value = DoReadRegistryValue(localKey, valueName, null);
             if (value != null)
             {
@@ -153,6 +154,7 @@ namespace NorteNix
             // 2nd try 64 bit registry (software and WOW64 node)
             localMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
             localKey = localMachine.OpenSubKey(key);
+            localMachine.Dispose();
             value = DoReadRegistryValue(localKey, valueName, null);
             if (value != null)
             {
@@ -175,6 +177,7 @@ namespace NorteNix
             if (registryKey != null)
             {
                 object value = registryKey.GetValue(valueName, null);
+                registryKey.Dispose();
                 return value;
             }
             return defaultValue;

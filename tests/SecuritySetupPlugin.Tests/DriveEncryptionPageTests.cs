@@ -43,7 +43,13 @@ namespace SecuritySetupPlugin.Tests
         [Fact]
         public void FailuresAreReportedAndAFailedBackupTurnsEncryptionOff()
         {
+            bool failedShownWhileBusy = false;
+            _page.PropertyChanged += (sender, e) =>
+            {
+                failedShownWhileBusy |= _page.Model.IsBusy && _page.EncryptionStatusText == WelneNiaResources.ActivateDriveEncryptionStatus_Failed;
+            };
             PumpedContext.RunAction(_page);
+            Assert.True(failedShownWhileBusy);
             Assert.Equal(PluginStatusType.Failure, _status.Type);
             Assert.Contains(WelneNiaResources.WelneNiaException_Backup_Not_Selected, _status.Description);
             Assert.False(NativeMethods.DoIsFveActive());

@@ -204,9 +204,9 @@ namespace SecuritySetupPlugin.Model
         void _timer_Tick(object sender, EventArgs e)
         {
             // Both calls pass false, so a drive or connection found later may switch the backup
-            // choice on.
+            // choice on. The name lookup can wait until it times out, so it runs off the UI thread.
             LoadRemovableDrives(false);
-            CheckInternetAccess(false);
+            Task.Run(() => CheckInternetAccess(false));
         }
 
         public void LoadRemovableDrives(bool initialCheck)
@@ -263,9 +263,12 @@ namespace SecuritySetupPlugin.Model
                     {
                         SelectedDrive = RemovableDrives[0];
                     }
-                    // Whenever any removable drive exists, backup to it is switched on again, even
-                    // if the user turned it off.
-                    BackupToRemovableDrive = true;
+                    // Backup to a removable drive is switched on when one appears; while a drive
+                    // stays selected, the user's choice is kept.
+                    if (currentSelectedDrive == null)
+                    {
+                        BackupToRemovableDrive = true;
+                    }
                 }
                 else
                 {
@@ -441,8 +444,9 @@ namespace SecuritySetupPlugin.Model
                 // it behind the work already running there.
                 var context = System.Threading.SynchronizationContext.Current;
                 context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.Failed; }), null);
-				// Sleeps on the calling thread, so the UI is blocked for five seconds.
-				Thread.Sleep(5000);
+				// Waits without blocking the calling thread, so the Failed status shows for five
+				// seconds before the failure is reported.
+				await Task.Delay(5000);
                 if (failedAction != null)
                 {
                     // Any failure is wrapped as a COMException that carries the original message
