@@ -48,20 +48,20 @@ namespace NorteNix
             var securedocDir = RegistryUtility.ReadRegistryValueFor32_or_64Bit<string>(REGISTRY_WELNENIA, REGISTRY_SECUREDOCDIR, "");
             // Plain concatenation, so the registry value must end in a backslash for the path to
             // be correct.
-            var encDbFile = securedocDir + "UserData\\HPDE Logs\\HPDE_QSWLog.txt";
+            var logFile = securedocDir + "UserData\\HPDE Logs\\HPDE_QSWLog.txt";
 
             try
             {
 				Stream logStream;
 				// Append mode keeps earlier runs' log lines; a new file is created only the first
 				// time.
-				if(!File.Exists(encDbFile))
+				if(!File.Exists(logFile))
 				{
-					logStream = File.Create(encDbFile);
+					logStream = File.Create(logFile);
 				}
 				else
 				{
-					logStream = File.Open(encDbFile, FileMode.Append, FileAccess.Write);
+					logStream = File.Open(logFile, FileMode.Append, FileAccess.Write);
 				}
                 TextWriterTraceListener writer = new TextWriterTraceListener(logStream);
 

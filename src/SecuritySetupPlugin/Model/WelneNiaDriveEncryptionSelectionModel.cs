@@ -288,14 +288,14 @@ namespace SecuritySetupPlugin.Model
         {
             try
             {
-                string url = "onedrive.live.com";
+                string hostName = "onedrive.live.com";
                 // Connectivity is judged by resolving the OneDrive host name; a failed lookup
                 // throws and lands in the catch below.
-                IPAddress[] adds = System.Net.Dns.GetHostAddresses(url);
+                IPAddress[] addresses = System.Net.Dns.GetHostAddresses(hostName);
 
                 // The shortest IPv4 text is seven characters, so this holds for any resolved
                 // address.
-                if (adds[0].ToString().Length > 6)
+                if (addresses[0].ToString().Length > 6)
                 {
                     // State changes only on a transition, so repeated polls do not switch OneDrive
                     // back on after the user turned it off.
