@@ -20,12 +20,11 @@ namespace NorteNix.View
 
         private WelneNiaOneDriveSigninViewModel BuildDataContext()
         {
-            WelneNiaOneDriveSigninViewModel result = new WelneNiaOneDriveSigninViewModel()
+            return new WelneNiaOneDriveSigninViewModel()
             {
-                NavigateToUri = new Action<Uri>(this.NavigateToUri),
+                NavigateToUri = this.NavigateToUri,
                 View = this
             };
-            return result;
         }
 
         private void NavigateToUri(Uri target)

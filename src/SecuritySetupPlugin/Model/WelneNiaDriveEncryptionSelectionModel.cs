@@ -349,7 +349,7 @@ namespace SecuritySetupPlugin.Model
                 {
                     lock (this)
                     {
-                        context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.NotStarted; }), null);
+                        context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.NotStarted; }, null);
 
                         // Checked inside the worker, so the page still passes through the
                         // activating state before the error is reported.
@@ -358,7 +358,7 @@ namespace SecuritySetupPlugin.Model
                             throw new WelneNiaException(NorteNix.Properties.WelneNiaResources.WelneNiaException_Backup_Not_Selected, WelneNiaException.ErrorCodes.NoBackupSelected);
                         }
 
-                        context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.ActivatingEncryption; }), null);
+                        context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.ActivatingEncryption; }, null);
                         Int32 driveActivationStatus = 0;
                         // Encryption is activated before any backup runs, so a later backup
                         // failure leaves encryption on until the catch block turns it off.
@@ -377,7 +377,7 @@ namespace SecuritySetupPlugin.Model
                         // OK, so activation was successful, time to back up the key.
                         if (BackupToRemovableDrive)
                         {
-                            context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.BackupFilesRemovableMedia; }), null);
+                            context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.BackupFilesRemovableMedia; }, null);
 
                             // Uses the first letter of the drive name, e.g. "E:\" gives 'E'; it
                             // needs SelectedDrive to be set.
@@ -396,7 +396,7 @@ namespace SecuritySetupPlugin.Model
                         }
                         if (BackupToOneDrive)
                         {
-                            context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.CreatingBackupFiles; }), null);
+                            context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.CreatingBackupFiles; }, null);
                             byte[] buffer;
                             int backupError = NorteNix.Model.NativeMethods.DoCreateBackupFile(out buffer);
                             if (backupError != 0)
@@ -406,7 +406,7 @@ namespace SecuritySetupPlugin.Model
                             // Throws on a nonzero code before the upload, so a failed file
                             // creation is never sent to OneDrive.
                             HandleErrorCodeIfAny("Creating backup files", backupError);
-                            context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.BackupFilesOneDrive; }), null);
+                            context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.BackupFilesOneDrive; }, null);
 
                             try
                             {
@@ -419,7 +419,7 @@ namespace SecuritySetupPlugin.Model
                             }
                             Trace.WriteLine("Backup to OneDrive complete");
                         }
-                        context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.Complete; }), null);
+                        context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.Complete; }, null);
                         // Holds for five seconds so the Complete status stays visible before the
                         // success callback runs.
                         Thread.Sleep(5000);
@@ -443,7 +443,7 @@ namespace SecuritySetupPlugin.Model
                 // After the await this runs back on the captured context, so posting Failed queues
                 // it behind the work already running there.
                 var context = System.Threading.SynchronizationContext.Current;
-                context.Post(new SendOrPostCallback((state) => { this.EncryptionStatus = ActivateEncryptionStatus.Failed; }), null);
+                context.Post((state) => { this.EncryptionStatus = ActivateEncryptionStatus.Failed; }, null);
 				// Waits without blocking the calling thread, so the Failed status shows for five
 				// seconds before the failure is reported.
 				await Task.Delay(5000);
